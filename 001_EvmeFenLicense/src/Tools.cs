@@ -1,5 +1,9 @@
 using System;
+using System.Diagnostics;
+using System.Linq;
 using System.Management;
+using System.Reflection;
+using System.Security.Principal;
 
 namespace EvmeFen.License
 {
@@ -16,6 +20,28 @@ namespace EvmeFen.License
         public static string GetWindowsHostname()
         {
             return System.Environment.MachineName;
+        }
+
+        public static string GetStartupExecutable()
+        {
+            return Assembly.GetEntryAssembly().Location;
+        }
+
+        public static bool IsAdministrator()
+        {
+            return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        /// <summary>
+        /// Starts the program at path again as administrator, with the arguments this process was
+        /// started with.
+        /// </summary>
+        public static void RunElevated(string path)
+        {
+            ProcessStartInfo startInfo = new ProcessStartInfo(path, string.Join(" ", Environment.GetCommandLineArgs().Skip(1)));
+            startInfo.Verb = "runas";
+            startInfo.UseShellExecute = true;
+            Process.Start(startInfo);
         }
 
     }

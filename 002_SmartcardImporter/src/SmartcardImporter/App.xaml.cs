@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using ServiceBase.Service;
+using EvmeFen.License;
 using System.Reflection;
 using log4net;
 using System.Windows.Media.Animation;

@@ -1,5 +1,4 @@
-using EvmeFen.License.Client.Delegates;
-using EvmeFen.License.Client.Model;
+using EvmeFen.License.Model;
 using System;
 using System.Linq;
 using System.Net.Http;
@@ -36,13 +35,13 @@ namespace SmartcardImporter
             }
 
             //the license is valid by default
-            valR.LicenseState = enumlicenseState.VALID;
+            valR.LicenseState = enumlicenseState.Fixed;
             if (parts.Length > 3)
             {
                 string result = parts[3].Substring(parts[3].LastIndexOf(':') + 1);
                 if (result == "true")
                 {
-                    valR.LicenseState = enumlicenseState.EXPIRED;
+                    valR.LicenseState = enumlicenseState.Expired;
                 }
                 result = parts[8].Substring(parts[8].LastIndexOf(':') + 1);
                 if (result != "")
@@ -67,7 +66,7 @@ namespace SmartcardImporter
                 result = parts[14].Substring(parts[14].LastIndexOf(':') + 1);
                 if (result != "")
                 {
-                    valR.Phone = result;
+                    valR.SupportPhoneNumber = result;
                 }
                 result = parts[15].Substring(parts[15].LastIndexOf(':') + 1);
                 if (result != "")

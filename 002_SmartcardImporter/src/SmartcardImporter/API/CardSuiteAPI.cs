@@ -6,8 +6,8 @@ using System.Reflection;
 using System.Text;
 using System.Web;
 using SmartcardImporter.Model;
-using SmartcardImporter.Model.Request;
-using SmartcardImporter.Model.Response;
+using static SmartcardImporter.Model.Request;
+using static SmartcardImporter.Model.Response;
 using log4net;
 using Newtonsoft.Json;
 

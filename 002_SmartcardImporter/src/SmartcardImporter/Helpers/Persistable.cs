@@ -1,4 +1,5 @@
 using System;
+using GalaSoft.MvvmLight;
 using SmartcardImporter.Model;
 using System.IO;
 using System.Xml.Serialization;

@@ -1,5 +1,5 @@
 using SmartcardImporter.Model;
-using SmartcardImporter.Model.Response;
+using static SmartcardImporter.Model.Response;
 using System;
 using System.Collections.Generic;
 using System.Data;

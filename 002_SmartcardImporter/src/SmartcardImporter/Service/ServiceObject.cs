@@ -12,7 +12,7 @@ namespace SmartcardImporter.Service
     /// Windows service that wakes every five minutes. Each enabled export runs at most once per
     /// calendar day, on the first tick after ConfigSettings.ScheduledTime.
     /// </summary>
-    public class ServiceObject : ServiceBase
+    public class ServiceObject : System.ServiceProcess.ServiceBase
     {
         #region Variables
 
@@ -302,27 +302,27 @@ namespace SmartcardImporter.Service
                 {
                     // An exception on any attempt is not retried. It leaves the loop through the
                     // outer catch and returns false.
-                    EvmeFen.License.Client.Model.ValidateLicenseResult license = License.GetLicenseDetails(ConfigSettings.LicenseKey);
+                    EvmeFen.License.Model.ValidateLicenseResult license = License.GetLicenseDetails(ConfigSettings.LicenseKey);
                     switch (license.LicenseState)
                     {
-                        case EvmeFen.License.Client.Model.enumlicenseState.LicenseStateInvalid:
+                        case EvmeFen.License.Model.enumlicenseState.Error:
                             log.Warn(string.Format("Unable to get license state error. Reason {0}. Attempt {1} of {2}", license.errorMessage, i, retryCount));
                             success = false;
                             System.Threading.Thread.Sleep(2000);//just because we wont get a response instantly sometimes
                             break;
-                        case EvmeFen.License.Client.Model.enumlicenseState.LicenseStateExpired:
+                        case EvmeFen.License.Model.enumlicenseState.Expired:
                             log.Warn("License has expired. Contact reseller. Import will not be run.");
                             return false;
-                        case EvmeFen.License.Client.Model.enumlicenseState.LicenseStateFixed:
+                        case EvmeFen.License.Model.enumlicenseState.Fixed:
                             log.Info(string.Format("Fixed license (Expires: {0}). Import will run.", license.ExpiryDate.ToShortDateString()));
                             return true;
-                        case EvmeFen.License.Client.Model.enumlicenseState.LicenseStateSubscription:
+                        case EvmeFen.License.Model.enumlicenseState.Subscription:
                             log.Info("Subscription license. Import will run.");
                             return true;
-                        case EvmeFen.License.Client.Model.enumlicenseState.LicenseStateTrial:
+                        case EvmeFen.License.Model.enumlicenseState.Trial:
                             log.Info(string.Format("Trial license (Expires: {0}). Imports cannot be run in when in trial.", license.ExpiryDate.ToShortDateString()));
                             return false;
-                        case EvmeFen.License.Client.Model.enumlicenseState.LicenseStateTrialExpired:
+                        case EvmeFen.License.Model.enumlicenseState.TrialExpired:
                             log.Warn("Trial license has expired. Contact reseller. Import will not be run.");
                             return false;
                         default:
@@ -330,7 +330,7 @@ namespace SmartcardImporter.Service
                             return false;
                     }
                 }
-                // This is reached only when all five attempts came back as LicenseStateInvalid, so
+                // This is reached only when all five attempts came back as Error, so
                 // success is false here.
                 return success;
             }
