@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using SmartcardImporter.IO;
+using SmartcardImporter.Model;
+using Xunit;
+using static SmartcardImporter.Model.Response;
+
+namespace SmartcardImporter.Tests
+{
+    public class FileManagerTests
+    {
+        private static readonly List<CardExportDataItem> Cards = new List<CardExportDataItem>
+        {
+            new CardExportDataItem(1, "jsmith", "1000001"),
+            new CardExportDataItem(2, "akhan", "1000002")
+        };
+
+        private static string[] Lines(DataTable table)
+        {
+            return table.Rows.Cast<DataRow>().Select(row => string.Join("|", row.ItemArray)).ToArray();
+        }
+
+        [Fact]
+        public void PapercutLayout_PutsUserNameFirstAndCardNumberLastBehindSixEmptyColumns()
+        {
+            DataTable table = FileManager.ConvertExportDataItemListToDataTable(Cards, Enumeration.enumExportFormat.Papercut, new Settings());
+
+            Assert.Equal(new[] { "jsmith|||||||1000001", "akhan|||||||1000002" }, Lines(table));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ElronexLayout_StartsWithAHeaderLineOnlyWhenSet(bool headerLine)
+        {
+            Settings settings = new Settings { ELRONEXExternalIDHeaderLine = headerLine };
+
+            DataTable table = FileManager.ConvertExportDataItemListToDataTable(Cards, Enumeration.enumExportFormat.ELRONEXExternalID, settings);
+
+            string[] cards = { "jsmith|1000001", "akhan|1000002" };
+            Assert.Equal(headerLine ? new[] { "ExternalID|CardNumber" }.Concat(cards) : cards, Lines(table));
+        }
+    }
+}
