@@ -49,7 +49,14 @@ namespace Stubs
                 }
                 catch (Exception ex)
                 {
-                    Respond(context, HttpStatusCode.InternalServerError, ex.Message, "text/plain");
+                    try
+                    {
+                        Respond(context, HttpStatusCode.InternalServerError, ex.Message, "text/plain");
+                    }
+                    catch (Exception)
+                    {
+                        // the listener had already answered
+                    }
                 }
             }
         }
