@@ -72,7 +72,7 @@ namespace SvcInstaller
                 sc_handle = OpenSCManager(null, null, SC_MANAGER_CREATE_SERVICE);
                 // A zero handle means OpenSCManager failed, often because the caller is not
                 // running elevated.
-                if (sc_handle.ToInt32() != 0)
+                if (sc_handle != IntPtr.Zero)
                 {
                     IntPtr sv_handle;
                     // A null load-order group, tag 0, no dependencies and a null account and
@@ -80,7 +80,7 @@ namespace SvcInstaller
                     sv_handle = CreateService(sc_handle, svcName, svcDispName, SERVICE_ALL_ACCESS, SERVICE_WIN32_OWN_PROCESS, 
                         SERVICE_AUTO_START, SERVICE_ERROR_NORMAL, svcPath, null, 0, null, null, null);
                     
-                    if (sv_handle.ToInt32() == 0)
+                    if (sv_handle == IntPtr.Zero)
                     {
                         CloseServiceHandle(sc_handle);
                         return false;
@@ -99,6 +99,7 @@ namespace SvcInstaller
                             Microsoft.Win32.RegistryKey services = CurrentControlSet.OpenSubKey("Services");
                             Microsoft.Win32.RegistryKey key = services.OpenSubKey(svcName, true);
                             key.SetValue("Description", svcDescription);
+                            key.Close(); services.Close(); CurrentControlSet.Close(); system.Close();
                         }
                         catch
                         {
@@ -108,6 +109,7 @@ namespace SvcInstaller
                         // Zero arguments and a null vector start the service with no extra
                         // arguments.
                         int start_status = StartService(sv_handle, 0, null);
+                        CloseServiceHandle(sv_handle);
                         if (start_status == 0)
                         {
                             log.Error("Could not start service");
@@ -140,13 +142,14 @@ namespace SvcInstaller
         {
             int GENERIC_WRITE = 0x40000000;
             IntPtr sc_hndl = OpenSCManager(null, null, GENERIC_WRITE);
-            if (sc_hndl.ToInt32() != 0)
+            if (sc_hndl != IntPtr.Zero)
             {
                 int DELETE = 0x00010000;
                 IntPtr svc_hndl = OpenService(sc_hndl, svcName, DELETE);
-                if (svc_hndl.ToInt32() != 0)
+                if (svc_hndl != IntPtr.Zero)
                 {
                     int i = DeleteService(svc_hndl);
+                    CloseServiceHandle(svc_hndl);
                     if (i != 0)
                     {
                         CloseServiceHandle(sc_hndl);
@@ -159,7 +162,10 @@ namespace SvcInstaller
                     }
                 }
                 else
+                {
+                    CloseServiceHandle(sc_hndl);
                     return false;
+                }
             }
             else
                 return false;
@@ -189,6 +195,10 @@ namespace SvcInstaller
             {
                 return false;
             }
+            finally
+            {
+                service.Close();
+            }
         }
 
         /// <summary>
@@ -213,6 +223,10 @@ namespace SvcInstaller
             catch
             {
                 return false;
+            }
+            finally
+            {
+                service.Close();
             }
         }
     }

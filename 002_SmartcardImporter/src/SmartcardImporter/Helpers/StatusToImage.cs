@@ -61,9 +61,9 @@ namespace SmartcardImporter.Helpers
         {
             var Val = (Visibility)value;
             if (Val == Visibility.Visible)
-                return true;
-            else
                 return false;
+            else
+                return true;
         }
     }
     class PapercutTypeToVisibleOrHidden : IValueConverter

@@ -167,7 +167,7 @@ namespace SmartcardImporter.Service
                     SetLastRun(Enumeration.enumExportFormat.ELRONEXExternalID, DateTime.Now);
                     SetLastRun(Enumeration.enumExportFormat.ELRONEXCustom1, DateTime.Now);
                     SetLastRun(Enumeration.enumExportFormat.ELRONEXCustom2, DateTime.Now);
-                    _timer.Start();
+                    _timer?.Start();
                     return;
                 }
             }
@@ -285,7 +285,7 @@ namespace SmartcardImporter.Service
                 }
             }
 
-            _timer.Start();
+            _timer?.Start();
         }
 
         /// <summary>
