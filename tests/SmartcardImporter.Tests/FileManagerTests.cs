@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using SmartcardImporter.IO;
 using SmartcardImporter.Model;
@@ -27,6 +28,25 @@ namespace SmartcardImporter.Tests
             DataTable table = FileManager.ConvertExportDataItemListToDataTable(Cards, Enumeration.enumExportFormat.Papercut, new Settings());
 
             Assert.Equal(new[] { "jsmith|||||||1000001", "akhan|||||||1000002" }, Lines(table));
+        }
+
+        [Fact]
+        public void TotalControlLayout_StartsWithAHeaderLine()
+        {
+            DataTable table = FileManager.ConvertExportDataItemListToDataTable(Cards, Enumeration.enumExportFormat.TotalControl, new Settings());
+
+            Assert.Equal(new[] { "ExternalID|CardNumber", "jsmith|1000001", "akhan|1000002" }, Lines(table));
+        }
+
+        [Fact]
+        public void SaveDataTableToCSV_WritesIntoAFolderGivenWithoutTrailingSeparator()
+        {
+            string folder = Path.Combine(TestSupport.NewFolder(), "exports");
+            DataTable table = FileManager.ConvertExportDataItemListToDataTable(Cards, Enumeration.enumExportFormat.ELRONEXCustom1, new Settings());
+
+            Assert.True(FileManager.SaveDataTableToCSV(table, "cards.csv", folder));
+
+            Assert.Equal(new[] { "jsmith,1000001", "akhan,1000002" }, File.ReadAllLines(Path.Combine(folder, "cards.csv")));
         }
 
         [Theory]

@@ -22,7 +22,7 @@ namespace SmartcardImporter.IO
         private static bool SaveQueryToDelimitedFile(DataTable query, string filename, string outputPath, string delimiter)
         {
             List<string> dataLines = new List<string>();
-            string filePath = outputPath + filename;
+            string filePath = CombinePathAndFileName(outputPath, filename);
 
             //Validate.
             if (query == null || query.Rows.Count == 0)
@@ -140,17 +140,17 @@ namespace SmartcardImporter.IO
                     break;
                 case Enumeration.enumExportFormat.ELRONEXExternalID:
                     systemName = "ELRONEXExternalID";
-                    extension = ".tsv";
+                    extension = ".csv";
                     delimiterLength = ",";
                     break;
                 case Enumeration.enumExportFormat.ELRONEXCustom1:
                     systemName = "ELRONEXCustom1";
-                    extension = ".tsv";
+                    extension = ".csv";
                     delimiterLength = ",";
                     break;
                 case Enumeration.enumExportFormat.ELRONEXCustom2:
                     systemName = "ELRONEXCustom2";
-                    extension = ".tsv";
+                    extension = ".csv";
                     delimiterLength = ",";
                     break;
                 case Enumeration.enumExportFormat.TotalControl:
@@ -266,6 +266,7 @@ namespace SmartcardImporter.IO
                     DataRow TotalControlheaderRow = dt.NewRow();
                     TotalControlheaderRow["ExternalID"] = "ExternalID";
                     TotalControlheaderRow["CardNumber"] = "CardNumber";
+                    dt.Rows.Add(TotalControlheaderRow);
 
                     foreach (CardExportDataItem questionDataItem in dataList)
                     {
