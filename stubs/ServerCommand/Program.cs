@@ -18,11 +18,19 @@ namespace Stubs
             // Started by the path the importer builds with backslashes, which Mono keeps in Location.
             string self = typeof(Program).Assembly.Location.Replace('\\', Path.DirectorySeparatorChar);
             string record = Path.Combine(Path.GetDirectoryName(self), "imported-users.tsv");
-            foreach (string line in File.ReadAllLines(args[1]))
+            try
             {
-                string[] columns = line.Split('\t');
-                File.AppendAllText(record, columns[0] + "\t" + columns[columns.Length - 1] + Environment.NewLine);
-                Console.WriteLine("Imported user {0} with card number {1}", columns[0], columns[columns.Length - 1]);
+                foreach (string line in File.ReadAllLines(args[1]))
+                {
+                    string[] columns = line.Split('\t');
+                    File.AppendAllText(record, columns[0] + "\t" + columns[columns.Length - 1] + Environment.NewLine);
+                    Console.WriteLine("Imported user {0} with card number {1}", columns[0], columns[columns.Length - 1]);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("Import failed: " + ex.Message);
+                return 1;
             }
             return 0;
         }

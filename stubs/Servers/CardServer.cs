@@ -81,6 +81,8 @@ namespace Stubs
                 {
                     new
                     {
+                        IsSuccess = true,
+                        ErrorMessage = (string)null,
                         PapercutEnabled = _enabledFormats.Contains("Papercut"),
                         ELRONEXExternalIDEnabled = _enabledFormats.Contains("ELRONEXExternalID"),
                         ELRONEXCustom1Enabled = _enabledFormats.Contains("ELRONEXCustom1"),

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using SmartcardImporter.API;
 using SmartcardImporter.Model;
 using Stubs;
 using Xunit;
@@ -11,6 +12,18 @@ namespace SmartcardImporter.Tests
     public class ExportTests
     {
         private static readonly string[] Custom1Lines = { "STAFF-0001,1000001", "STAFF-0002,1000002", "STUDENT-0003,1000003", "STUDENT-0004,1000004" };
+
+        private static Settings PapercutApiSettings(int port, string apiPassword)
+        {
+            return new Settings
+            {
+                ApiKey = TestSupport.ApiKey,
+                PapercutType = "API",
+                PapercutServer = "127.0.0.1",
+                PapercutPort = port.ToString(),
+                PapercutAPIPassword = apiPassword
+            };
+        }
 
         [Fact]
         public void GetShouldProcessExport_IsDueOncePerDayAfterTheScheduledTime()
@@ -91,7 +104,7 @@ namespace SmartcardImporter.Tests
                 Assert.True(TestSupport.Export(enumExportFormat.ELRONEXCustom1, settings, server).IsSuccess);
             }
 
-            string monthsArchive = Path.Combine(archive, string.Format("ELRONEXCustom1{0}{1}.tsv", DateTime.Now.Month, DateTime.Now.Year));
+            string monthsArchive = Path.Combine(archive, string.Format("ELRONEXCustom1{0}{1}.csv", DateTime.Now.Month, DateTime.Now.Year));
             Assert.Equal(Custom1Lines, File.ReadAllLines(monthsArchive));
         }
 
@@ -114,14 +127,7 @@ namespace SmartcardImporter.Tests
         public void PapercutApi_SetsEachUsersCardNumber_AndSkipsACardWithoutUserName()
         {
             int port = TestSupport.FreePort();
-            Settings settings = new Settings
-            {
-                ApiKey = TestSupport.ApiKey,
-                PapercutType = "API",
-                PapercutServer = "127.0.0.1",
-                PapercutPort = port.ToString(),
-                PapercutAPIPassword = "papercut-token"
-            };
+            Settings settings = PapercutApiSettings(port, "papercut-token");
             using (CardServer server = TestSupport.StartCardServer())
             using (PapercutServer papercut = new PapercutServer(port, "papercut-token"))
             {
@@ -134,6 +140,40 @@ namespace SmartcardImporter.Tests
                     { "akhan/card-number", "1000002" },
                     { "mlopez/card-number", "1000003" }
                 }, papercut.UserProperties);
+            }
+        }
+
+        [Fact]
+        public void PapercutApi_AFailedRunLeavesTheCardsDueForTheNextRun()
+        {
+            int port = TestSupport.FreePort();
+            Settings settings = PapercutApiSettings(port, "wrong-token");
+            using (CardServer server = TestSupport.StartCardServer())
+            using (PapercutServer papercut = new PapercutServer(port, "papercut-token"))
+            {
+                Assert.False(TestSupport.Export(enumExportFormat.Papercut, settings, server).IsSuccess);
+
+                settings.PapercutAPIPassword = "papercut-token";
+                ProcessExportResult result = TestSupport.Export(enumExportFormat.Papercut, settings, server);
+
+                Assert.True(result.IsSuccess, result.Message);
+                Assert.Equal(4, result.RecordCount);
+                Assert.Equal(3, papercut.UserProperties.Count);
+            }
+        }
+
+        [Fact]
+        public void UpdateCalls_FailWhenTheServerRefusesTheKey()
+        {
+            using (CardServer server = TestSupport.StartCardServer())
+            {
+                CardsuiteAPI api = new CardsuiteAPI(TestSupport.CardServerAddress(server));
+                Request.UpdateExportedRequest request = new Request.UpdateExportedRequest(TestSupport.Password, "WRONG-KEY", 0, new[] { 1 });
+
+                Assert.Throws<Exception>(() => api.CallUpdateDataAPI<object>(CardsuiteAPI.enumAPICall.UPDATEEXPORTEDPAPERCUT, request));
+                Assert.Throws<Exception>(() => api.CallUpdateCustom1DataAPI<object>(CardsuiteAPI.enumAPICall.UPDATECUSTOM1EXPORTED, request));
+                Assert.Throws<Exception>(() => api.CallUpdateELRONEXCustom1DataAPI<object>(CardsuiteAPI.enumAPICall.UPDATEMSACUSTOM1EXPORTED, request));
+                Assert.Throws<Exception>(() => api.CallUpdateELRONEXCustom2DataAPI<object>(CardsuiteAPI.enumAPICall.UPDATEMSACUSTOM2EXPORTED, request));
             }
         }
 
@@ -159,6 +199,34 @@ namespace SmartcardImporter.Tests
             }
             Assert.Equal(new[] { "jsmith\t1000001", "akhan\t1000002", "mlopez\t1000003", "\t1000004" }, File.ReadAllLines(imported));
             Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void PapercutFile_FailsWhenServerCommandFails_AndLeavesTheCardsDue()
+        {
+            string applicationFolder = TestSupport.NewFolder();
+            string bin = Path.Combine(applicationFolder, "server", "bin", "win");
+            // server-command can't write its record, so it fails.
+            string imported = Path.Combine(bin, "imported-users.tsv");
+            Directory.CreateDirectory(imported);
+            File.Copy(Path.Combine(TestSupport.StubsFolder, "ServerCommand", "bin", "papercut", "server", "bin", "win", "server-command.exe"),
+                Path.Combine(bin, "server-command.exe"));
+            Settings settings = new Settings
+            {
+                ApiKey = TestSupport.ApiKey,
+                PapercutType = "FILE",
+                PapercutFilePath = TestSupport.NewFolder(),
+                PapercutApplicationFolder = applicationFolder
+            };
+            using (CardServer server = TestSupport.StartCardServer())
+            {
+                Exception ex = Assert.Throws<Exception>(() => TestSupport.Export(enumExportFormat.Papercut, settings, server));
+                Assert.StartsWith("Papercut import failed", ex.Message);
+
+                Directory.Delete(imported);
+                Assert.Equal(4, TestSupport.Export(enumExportFormat.Papercut, settings, server).RecordCount);
+            }
+            Assert.Equal(4, File.ReadAllLines(imported).Length);
         }
 
         [Fact]

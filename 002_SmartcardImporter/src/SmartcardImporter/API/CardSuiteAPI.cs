@@ -42,8 +42,9 @@ namespace SmartcardImporter.API
         public T CallUpdateDataAPI<T>(enumAPICall apiCall, object request)
         {
             // Sends one request per card ID, with the key and ID in the query string and no body,
-            // so a list of 3 IDs makes 3 calls. Any connection failure stops the loop, and IDs
-            // after it are not sent. The return value is always default(T).
+            // so a list of 3 IDs makes 3 calls. Any connection failure or non-success status throws
+            // and stops the loop, and IDs after it are not sent. The return value is always
+            // default(T).
             UpdateExportedRequest rqst = (UpdateExportedRequest)request;
             using (HttpClient client = new HttpClient())
             {
@@ -82,6 +83,10 @@ namespace SmartcardImporter.API
                     catch
                     {
                         throw new Exception("There is an error connecting to the server. Please check internet settings and try again");
+                    }
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        throw new Exception(string.Format("Card {0} could not be marked as exported. Reason: {1}", id, response.ReasonPhrase));
                     }
                 }
 
@@ -261,6 +266,10 @@ namespace SmartcardImporter.API
                     {
                         throw new Exception("There is an error connecting to the server. Please check internet settings and try again");
                     }
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        throw new Exception(string.Format("Card {0} could not be marked as exported. Reason: {1}", id, response.ReasonPhrase));
+                    }
                 }
 
                 return default(T);
@@ -365,6 +374,10 @@ namespace SmartcardImporter.API
                     catch
                     {
                         throw new Exception("There is an error connecting to the server. Please check internet settings and try again");
+                    }
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        throw new Exception(string.Format("Card {0} could not be marked as exported. Reason: {1}", id, response.ReasonPhrase));
                     }
                 }
 
@@ -472,6 +485,10 @@ namespace SmartcardImporter.API
                     catch
                     {
                         throw new Exception("There is an error connecting to the server. Please check internet settings and try again");
+                    }
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        throw new Exception(string.Format("Card {0} could not be marked as exported. Reason: {1}", id, response.ReasonPhrase));
                     }
                 }
 

@@ -162,11 +162,49 @@ namespace SmartcardImporter.Model
             }
 
             log.Info(string.Format("{0} - {1} records to import", Enum.GetName(typeof(Enumeration.enumExportFormat), exportFormat), cardIDList.Count));
+
+            //Export to method of user choice from dataSource
+            bool exported = false;
+            switch (exportFormat)
+            {
+                case Enumeration.enumExportFormat.Papercut:
+                    // The comparison is case-sensitive. A PapercutType other than "API" or "FILE"
+                    // leaves exported false and returns a failure, and no card is marked as
+                    // exported.
+                    switch (ConfigSettings.PapercutType)
+                    {
+                        case "API":
+                            // The helpers get a new list, so exportItemList, whose Count is
+                            // reported, stays as fetched. The items themselves are shared.
+                            exported = RunPapercutAPIExport(new List<Response.CardExportDataItem>(exportItemList), ConfigSettings.PapercutServer, ConfigSettings.PapercutPort, ConfigSettings.PapercutAPIPassword);
+                            break;
+                        case "FILE":
+                            exported = RunPapercutFileExport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, papercutFolder, ConfigSettings, Enumeration.enumExportFormat.Papercut);
+                            break;
+                    }
+                    break;
+                case Enumeration.enumExportFormat.ELRONEXExternalID:
+                    exported = RunELRONEXImport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, ConfigSettings, Enumeration.enumExportFormat.ELRONEXExternalID);
+                    break;
+                case Enumeration.enumExportFormat.ELRONEXCustom1:
+                    exported = RunELRONEXImport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, ConfigSettings, Enumeration.enumExportFormat.ELRONEXCustom1);
+                    break;
+                case Enumeration.enumExportFormat.ELRONEXCustom2:
+                    exported = RunELRONEXImport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, ConfigSettings, Enumeration.enumExportFormat.ELRONEXCustom2);
+                    break;
+            }
+
+            if (!exported)
+            {
+                log.Error("ProcessExport -> Import Failed to run. Unknown Error");
+                return new ProcessExportResult(false, "Import Failed to run. Unknown Error", 0);
+            }
+
             //Record which cards are being exported in the SmartcardManager database
             try
             {
-                // Every fetched CardID is sent. If this call throws, nothing has been written yet
-                // and the export stays due for the next tick.
+                // Every fetched CardID is sent, once the cards were delivered. If this call throws,
+                // the cards not yet marked stay due and are delivered again on the next tick.
                 switch (exportFormat)
                 {
                     case Enumeration.enumExportFormat.Papercut:
@@ -215,50 +253,10 @@ namespace SmartcardImporter.Model
                 }
             }
 
-            //Export to method of user choice from dataSource
-            bool exported = false;
-            switch (exportFormat)
-            {
-                case Enumeration.enumExportFormat.Papercut:
-                    // The comparison is case-sensitive. A PapercutType other than "API" or "FILE"
-                    // leaves exported false and returns a failure, after the cards were already
-                    // marked as exported.
-                    switch (ConfigSettings.PapercutType)
-                    {
-                        case "API":
-                            // The helpers get a new list, so exportItemList, whose Count is
-                            // reported, stays as fetched. The items themselves are shared.
-                            exported = RunPapercutAPIExport(new List<Response.CardExportDataItem>(exportItemList), ConfigSettings.PapercutServer, ConfigSettings.PapercutPort, ConfigSettings.PapercutAPIPassword);
-                            break;
-                        case "FILE":
-                            exported = RunPapercutFileExport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, papercutFolder, ConfigSettings, Enumeration.enumExportFormat.Papercut);
-                            break;
-                    }
-                    break;
-                case Enumeration.enumExportFormat.ELRONEXExternalID:
-                    exported = RunELRONEXImport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, ConfigSettings, Enumeration.enumExportFormat.ELRONEXExternalID);
-                    break;
-                case Enumeration.enumExportFormat.ELRONEXCustom1:
-                    exported = RunELRONEXImport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, ConfigSettings, Enumeration.enumExportFormat.ELRONEXCustom1);
-                    break;
-                case Enumeration.enumExportFormat.ELRONEXCustom2:
-                    exported = RunELRONEXImport(new List<Response.CardExportDataItem>(exportItemList), filePath, fileName, ConfigSettings, Enumeration.enumExportFormat.ELRONEXCustom2);
-                    break;
-            }
-
-            if (exported)
-            {
-                log.Info("ProcessExport -> Import run successfully.");
-                // RecordCount is the number of items fetched, not the number of rows written or
-                // users updated.
-                return new ProcessExportResult(true, "Import complete", exportItemList.Count);
-            }
-            else
-            {
-                log.Error("ProcessExport -> Import Failed to run. Unknown Error");
-                return new ProcessExportResult(false, "Import Failed to run. Unknown Error", 0);
-
-            }
+            log.Info("ProcessExport -> Import run successfully.");
+            // RecordCount is the number of items fetched, not the number of rows written or
+            // users updated.
+            return new ProcessExportResult(true, "Import complete", exportItemList.Count);
         }
 
         /// <summary>
@@ -293,6 +291,7 @@ namespace SmartcardImporter.Model
         private static bool RunPapercutAPIExport(List<Response.CardExportDataItem> data, string server, string port, string password)
         {
             ServerCommandProxy proxy = new ServerCommandProxy(server, port, password);
+            bool allSet = true;
             foreach (Response.CardExportDataItem exportItem in data)
             {
                 string key = exportItem.Key;
@@ -308,11 +307,12 @@ namespace SmartcardImporter.Model
                     catch (Exception ex)
                     {
                         log.Error("Error exporting to papercut for API", ex);
+                        allSet = false;
                     }
                 }
 
             }
-            return true;//Can't find any information online about what methods return that indicate failure.
+            return allSet;//False when any user's card number could not be set.
         }
 
         /// <summary>
@@ -383,6 +383,12 @@ namespace SmartcardImporter.Model
                                 using (Process papercutProcess = Process.Start(startInfo))
                                 {
                                     papercutProcess.WaitForExit(); // <-- Don't close the app until the new proc is finished
+                                    if (papercutProcess.ExitCode != 0)
+                                    {
+                                        // The cards stay due, so the next run writes them to a new file.
+                                        FileManager.DeleteFile(fullfilePath);
+                                        throw new Exception(string.Format("Papercut import failed with exit code {0}.", papercutProcess.ExitCode));
+                                    }
                                 }
 
                             }
@@ -416,7 +422,7 @@ namespace SmartcardImporter.Model
                 throw;
             }
 
-            return true;
+            return fileSaved;
         }
 
         /// <summary>
@@ -452,7 +458,7 @@ namespace SmartcardImporter.Model
                 throw;
             }
 
-            return true;
+            return fileSaved;
         }
 
         #endregion

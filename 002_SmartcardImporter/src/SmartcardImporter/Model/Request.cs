@@ -66,7 +66,7 @@ namespace SmartcardImporter.Model
             public int ExportFormatID { get; set; }
             /// <summary>
             /// The CardID of every item returned by the matching fetch. These cards are marked as
-            /// exported before the data is written or pushed.
+            /// exported after the data is written or pushed.
             /// </summary>
             public IEnumerable<int> CardIDList { get; set; }
 

@@ -10,7 +10,7 @@ namespace SmartcardImporter.Model
         public class ResponseBase
         {
             public bool IsSuccess { get; set; }
-            public bool ErrorMessage { get; set; }
+            public string ErrorMessage { get; set; }
         }
 
         /// <summary>
