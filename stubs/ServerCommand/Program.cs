@@ -1,6 +1,6 @@
 // Stand-in for PaperCut's server-command.exe, which can't be had here: batch-import-users reads
 // the TSV (user name in the first column, card number in the last) and records each user and
-// card number in imported-users.tsv beside itself.
+// card number in imported-users.tsv beside itself. A failed import exits with 1.
 using System;
 using System.IO;
 
